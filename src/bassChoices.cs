@@ -237,9 +237,8 @@ namespace Bluebird
 				case "Clip7" :	newClip = new Clip(ApplicationDevice, "Bass Rock 3", "bassRock03.wav", "clipRock.wav");
                                 ((Measure)measures[curMeasure]).addClip(newClip);
 								break;
-				// Clips 5 to 8 use the rock intro and clips 1 to 4 the funk intro. This intro name
-				// is cased differently from the other rock cases.
-				case "Clip8" :	newClip = new Clip(ApplicationDevice, "Bass Rock 4", "bassRock04.wav", "ClipRock.wav");
+				// Clips 5 to 8 use the rock intro and clips 1 to 4 the funk intro.
+				case "Clip8" :	newClip = new Clip(ApplicationDevice, "Bass Rock 4", "bassRock04.wav", "clipRock.wav");
                                 ((Measure)measures[curMeasure]).addClip(newClip);
 								break;
 				default			: break;

@@ -345,19 +345,19 @@ namespace Bluebird
 					((Measure)measures[curMeasure]).addClip(c);
 					break;
 				case "Clip5":
-					c= new Clip(ApplicationDevice, "Keyboard Starship 1", "KeyboardStarship1a.wav", "clipStarship.wav");
+					c= new Clip(ApplicationDevice, "Keyboard Starship 1", "keyboardStarship1a.wav", "clipStarship.wav");
 					((Measure)measures[curMeasure]).addClip(c);
 					break;
 				case "Clip6":
-					c = new Clip(ApplicationDevice, "Keyboard Starship 2", "KeyboardStarship1b.wav", "clipStarship.wav");
+					c = new Clip(ApplicationDevice, "Keyboard Starship 2", "keyboardStarship1b.wav", "clipStarship.wav");
 					((Measure)measures[curMeasure]).addClip(c);
 					break;
 				case "Clip7":
-					c = new Clip(ApplicationDevice, "Keyboard Starship 3", "KeyboardStarship1c.wav", "clipStarship.wav");
+					c = new Clip(ApplicationDevice, "Keyboard Starship 3", "keyboardStarship1c.wav", "clipStarship.wav");
 					((Measure)measures[curMeasure]).addClip(c);
 					break;
 				case "Clip8":
-					c = new Clip(ApplicationDevice, "Keyboard Starship 4", "KeyboardStarship1d.wav", "clipStarship.wav");
+					c = new Clip(ApplicationDevice, "Keyboard Starship 4", "keyboardStarship1d.wav", "clipStarship.wav");
 					((Measure)measures[curMeasure]).addClip(c);
 					break;
 			}
