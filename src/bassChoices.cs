@@ -257,49 +257,41 @@ namespace Bluebird
                 case "Clip1": curWav = "bassFunk1.wav";
                               soundBuffer = new SecondaryBuffer("clipFunk.wav", ApplicationDevice);
                               soundThread = new Thread(new ThreadStart(this.playSound));
-                              soundThread.Start();
                               break;
 
                 case "Clip2": curWav = "bassFunk2.wav";
                               soundBuffer = new SecondaryBuffer("clipFunk.wav", ApplicationDevice);
                               soundThread = new Thread(new ThreadStart(this.playSound));
-                              soundThread.Start();
                               break;
 
                 case "Clip3": curWav = "bassFunk3.wav";
                               soundBuffer = new SecondaryBuffer("clipFunk.wav", ApplicationDevice);
                               soundThread = new Thread(new ThreadStart(this.playSound));
-                              soundThread.Start();
                               break;
 
                 case "Clip4": curWav = "bassFunk4.wav";
                               soundBuffer = new SecondaryBuffer("clipFunk.wav", ApplicationDevice);
                               soundThread = new Thread(new ThreadStart(this.playSound));
-                              soundThread.Start();
                               break;
 
                 case "Clip5": curWav = "bassRock01.wav";
                               soundBuffer = new SecondaryBuffer("clipRock.wav", ApplicationDevice);
                               soundThread = new Thread(new ThreadStart(this.playSound));
-                              soundThread.Start();
                               break;
 
                 case "Clip6": curWav = "bassRock02.wav";
                               soundBuffer = new SecondaryBuffer("clipRock.wav", ApplicationDevice);
                               soundThread = new Thread(new ThreadStart(this.playSound));
-                              soundThread.Start();
                               break;
 
                 case "Clip7": curWav = "bassRock03.wav";
                               soundBuffer = new SecondaryBuffer("clipRock.wav", ApplicationDevice);
                               soundThread = new Thread(new ThreadStart(this.playSound));
-                              soundThread.Start();
                               break;
 
                 case "Clip8": curWav = "bassRock04.wav";
                               soundBuffer = new SecondaryBuffer("clipRock.wav", ApplicationDevice);
                               soundThread = new Thread(new ThreadStart(this.playSound));
-                              soundThread.Start();
                               break;
 
                 case "Cancel": soundBuffer = new SecondaryBuffer("instrumentCancel.wav", ApplicationDevice);
@@ -308,9 +300,11 @@ namespace Bluebird
                 default: break;
 			}
 			// Starts the intro for the focused clip, or the cancel cue for Cancel. The preview
-			// thread started above polls this same buffer and waits for it to stop playing before
+			// thread started below polls this same buffer and waits for it to stop playing before
 			// it loads the loop.
 			soundBuffer.Play(0, BufferPlayFlags.Default);
+			if (soundThread != null && soundThread.ThreadState == System.Threading.ThreadState.Unstarted)
+				soundThread.Start();
 		}
 
         /// <summary>
@@ -359,22 +353,22 @@ namespace Bluebird
 		}
 
 		/// <summary>
-		/// Disposes the shared buffer and nulls it before aborting the thread, so the preview
-		/// thread never starts a new buffer on top of a newly focused one. Aborting the thread also
-		/// ends its busy-wait loops.
+		/// Aborts the preview thread, then disposes and nulls the shared buffer, so the thread never
+		/// polls a disposed buffer nor starts a new one on top of a newly focused one. Aborting the
+		/// thread also ends its busy-wait loops.
 		/// </summary>
 		private void killSound()
 		{
-			if(soundBuffer != null)
-			{
-				soundBuffer.Dispose();
-				soundBuffer = null;
-			}
 			if(soundThread != null)
 			{
 				soundThread.Abort();
 				if(soundThread.ThreadState == System.Threading.ThreadState.Suspended)
 					soundThread.Abort();
+			}
+			if(soundBuffer != null)
+			{
+				soundBuffer.Dispose();
+				soundBuffer = null;
 			}
 		}
 	}

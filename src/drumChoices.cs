@@ -290,70 +290,63 @@ namespace Bluebird
 					//the clip's name plays now; the sound thread plays the clip itself once the name has finished
 					soundBuffer=new SecondaryBuffer("clipRock.wav",ApplicationDevice);
 					soundThread = new Thread(new ThreadStart(playSound));
-					soundThread.Start();
 					break;
 				case 1:
 					curWav = "drumsRock2.wav";
 					soundBuffer=new SecondaryBuffer("clipRock.wav",ApplicationDevice);
 					soundThread = new Thread(new ThreadStart(playSound));
-					soundThread.Start();
 					break;
 				case 2:
 					curWav = "drumsRock3.wav";
 					soundBuffer=new SecondaryBuffer("clipRock.wav",ApplicationDevice);
 					soundThread = new Thread(new ThreadStart(playSound));
-					soundThread.Start();
 					break;
 				case 3:
 					curWav = "drumsRock4.wav";
 					soundBuffer=new SecondaryBuffer("clipRock.wav",ApplicationDevice);
 					soundThread = new Thread(new ThreadStart(playSound));
-					soundThread.Start();
 					break;
 				case 4:
 					curWav = "drumsBeat1.wav";
 					soundBuffer=new SecondaryBuffer("clipBeat.wav",ApplicationDevice);
 					soundThread = new Thread(new ThreadStart(playSound));
-					soundThread.Start();
 					break;
 				case 5:
 					curWav = "drumsBeat2.wav";
 					soundBuffer=new SecondaryBuffer("clipBeat.wav",ApplicationDevice);
 					soundThread = new Thread(new ThreadStart(playSound));
-					soundThread.Start();
 					break;
 				case 6:
 					curWav = "drumsBeat3.wav";
 					soundBuffer=new SecondaryBuffer("clipBeat.wav",ApplicationDevice);
 					soundThread = new Thread(new ThreadStart(playSound));
-					soundThread.Start();
 					break;
 				case 7:
 					curWav = "drumsBeatKick.wav";
 					soundBuffer=new SecondaryBuffer("clipBeatKick.wav",ApplicationDevice);
 					soundThread = new Thread(new ThreadStart(playSound));
-					soundThread.Start();
 					break;
 				case 8:
 					curWav = "drumsPickup.wav";
 					soundBuffer=new SecondaryBuffer("clipPickup.wav",ApplicationDevice);
 					soundThread = new Thread(new ThreadStart(playSound));
-					soundThread.Start();
 					break;
 				case 9:
 					curWav = "drumsSymbolCrash.wav";
 					soundBuffer=new SecondaryBuffer("clipSymbolCrash.wav",ApplicationDevice);
 					soundThread = new Thread(new ThreadStart(playSound));
-					soundThread.Start();
 					break;
 				// Cancel starts no thread and only speaks its own sound, leaving curWav as it was.
 				case 10:
 					soundBuffer=new SecondaryBuffer("instrumentCancel.wav",ApplicationDevice);
 					break;
 			}
-			// The name is started after the thread, so the thread may see the buffer not yet
-			// playing and start the pattern at once.
+			// The name is started before the thread, so the thread waits for it before the pattern.
 			soundBuffer.Play(0, BufferPlayFlags.Default);
+			if (soundThread != null && soundThread.ThreadState == ThreadState.Unstarted)
+			{
+				soundThread.Start();
+			}
 		}
 
 		//
@@ -473,13 +466,6 @@ namespace Bluebird
 		//
 		private void killSound()
 		{
-			if (soundBuffer!=null)
-			{
-				// Disposing the buffer stops its sound and makes a waiting loop on the sound
-				// thread throw.
-				soundBuffer.Dispose();
-				soundBuffer = null;
-			}
 			if (soundThread!=null)
 			{
 				// Abort on a thread that has already finished has no effect, so calling it again
@@ -489,6 +475,13 @@ namespace Bluebird
 				{
 					soundThread.Abort();
 				}
+			}
+			if (soundBuffer!=null)
+			{
+				// Disposing the buffer stops its sound; the thread is stopped first, so it never
+				// polls a disposed buffer.
+				soundBuffer.Dispose();
+				soundBuffer = null;
 			}
 		}
 	}

@@ -207,33 +207,31 @@ namespace Bluebird
 					curWav = "guitarFunk1.wav";
 					soundBuffer = new SecondaryBuffer("clipFunk.wav", ApplicationDevice);
 					soundThread = new Thread(new ThreadStart(playSound));
-					soundThread.Start();
 					break;
 				case "Clip2":
 					curWav = "guitarFunk2.wav";
 					soundBuffer = new SecondaryBuffer("clipFunk.wav", ApplicationDevice);
 					soundThread = new Thread(new ThreadStart(playSound));
-					soundThread.Start();
 					break;
 				case "Clip3":
 					curWav = "guitarFunk3.wav";
 					soundBuffer = new SecondaryBuffer("clipFunk.wav", ApplicationDevice);
 					soundThread = new Thread(new ThreadStart(playSound));
-					soundThread.Start();
 					break;
 				case "Clip4":
 					curWav = "guitarFunk4.wav";
 					soundBuffer = new SecondaryBuffer("clipFunk.wav", ApplicationDevice);
 					soundThread = new Thread(new ThreadStart(playSound));
-					soundThread.Start();
 					break;
 				case "Cancel":
 					soundBuffer = new SecondaryBuffer("instrumentCancel.wav", ApplicationDevice);
 					break;
 			}
-			// The announcement starts here on the UI thread, while playSound waits for it on
-			// soundThread before the preview plays.
+			// The announcement starts here on the UI thread before soundThread, so playSound waits
+			// for it before the preview plays.
 			soundBuffer.Play(0, BufferPlayFlags.Default);
+			if(soundThread != null && soundThread.ThreadState == System.Threading.ThreadState.Unstarted)
+				soundThread.Start();
 		}
 
 		/// <summary>
@@ -268,15 +266,16 @@ namespace Bluebird
 		}	
 
 		private void killSound() {
-			if(soundBuffer != null) {
-				soundBuffer.Dispose();
-				soundBuffer = null;
-			}
 			// A second Abort is sent if the first one is still pending when the state is checked.
+			// The thread is stopped before its buffer is disposed, so it never polls a disposed one.
 			if(soundThread != null) {
 				soundThread.Abort();
 				if(soundThread.ThreadState == System.Threading.ThreadState.AbortRequested)
 					soundThread.Abort();
+			}
+			if(soundBuffer != null) {
+				soundBuffer.Dispose();
+				soundBuffer = null;
 			}
 		}
 	}

@@ -235,25 +235,21 @@ namespace Bluebird
 					curWav = "keyboardRock1.wav";
 					soundBuffer = new SecondaryBuffer("clipRock.wav", ApplicationDevice);
 					soundThread = new Thread(new ThreadStart(playSound));
-					soundThread.Start();
 					break;
 				case "Clip2":
 					curWav = "keyboardRock2.wav";
 					soundBuffer = new SecondaryBuffer("clipRock.wav", ApplicationDevice);
 					soundThread = new Thread(new ThreadStart(playSound));
-					soundThread.Start();
 					break;
 				case "Clip3":
 					curWav = "keyboardRock3.wav";
 					soundBuffer = new SecondaryBuffer("clipRock.wav", ApplicationDevice);
 					soundThread = new Thread(new ThreadStart(playSound));
-					soundThread.Start();
 					break;
 				case "Clip4":
 					curWav = "keyboardRock4.wav";
 					soundBuffer = new SecondaryBuffer("clipRock.wav", ApplicationDevice);
 					soundThread = new Thread(new ThreadStart(playSound));
-					soundThread.Start();
 					break;
 				case "Clip5":
 					// The Starship buttons are labeled 1 to 4, but their files use the suffixes 1a
@@ -261,33 +257,31 @@ namespace Bluebird
 					curWav = "keyboardStarship1a.wav";
 					soundBuffer = new SecondaryBuffer("clipStarship.wav", ApplicationDevice);
 					soundThread = new Thread(new ThreadStart(playSound));
-					soundThread.Start();
 					break;
 				case "Clip6":
 					curWav = "keyboardStarship1b.wav";
 					soundBuffer = new SecondaryBuffer("clipStarship.wav", ApplicationDevice);
 					soundThread = new Thread(new ThreadStart(playSound));
-					soundThread.Start();
 					break;
 				case "Clip7":
 					curWav = "keyboardStarship1c.wav";
 					soundBuffer = new SecondaryBuffer("clipStarship.wav", ApplicationDevice);
 					soundThread = new Thread(new ThreadStart(playSound));
-					soundThread.Start();
 					break;
 				case "Clip8":
 					curWav = "keyboardStarship1d.wav";
 					soundBuffer = new SecondaryBuffer("clipStarship.wav", ApplicationDevice);
 					soundThread = new Thread(new ThreadStart(playSound));
-					soundThread.Start();
 					break;
 				case "Cancel":
 					soundBuffer = new SecondaryBuffer("instrumentCancel.wav", ApplicationDevice);
 					break;
 			}
-			// The announcement starts here on the UI thread, while playSound waits for it on
-			// soundThread before the preview plays.
+			// The announcement starts here on the UI thread before soundThread, so playSound waits
+			// for it before the preview plays.
 			soundBuffer.Play(0, BufferPlayFlags.Default);
+			if(soundThread != null && soundThread.ThreadState == System.Threading.ThreadState.Unstarted)
+				soundThread.Start();
 		}
 
 		/// <summary>
@@ -367,15 +361,16 @@ namespace Bluebird
 		}	
 
 		private void killSound() {
-			if(soundBuffer != null) {
-				soundBuffer.Dispose();
-				soundBuffer = null;
-			}
 			// A second Abort is sent if the first one is still pending when the state is checked.
+			// The thread is stopped before its buffer is disposed, so it never polls a disposed one.
 			if(soundThread != null) {
 				soundThread.Abort();
 				if(soundThread.ThreadState == System.Threading.ThreadState.AbortRequested)
 					soundThread.Abort();
+			}
+			if(soundBuffer != null) {
+				soundBuffer.Dispose();
+				soundBuffer = null;
 			}
 		}
 	}

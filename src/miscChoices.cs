@@ -166,25 +166,21 @@ namespace Bluebird
 					curWav="miscFlute1.wav";
 					soundBuffer = new SecondaryBuffer("clipFlute.wav",ApplicationDevice);	
 					soundThread = new System.Threading.Thread(new System.Threading.ThreadStart(playSound));
-					soundThread.Start();
 					break;
 				case "Clip2":
 					curWav="miscFlute2.wav";
 					soundBuffer = new SecondaryBuffer("clipFlute.wav",ApplicationDevice);	
 					soundThread = new System.Threading.Thread(new System.Threading.ThreadStart(playSound));
-					soundThread.Start();
 					break;
 				case "Clip3":
 					curWav="miscFlute3.wav";
 					soundBuffer = new SecondaryBuffer("clipFlute.wav",ApplicationDevice);	
 					soundThread = new System.Threading.Thread(new System.Threading.ThreadStart(playSound));
-					soundThread.Start();
 					break;
 				case "Clip4":
 					curWav="miscFlute4.wav";
 					soundBuffer = new SecondaryBuffer("clipFlute.wav",ApplicationDevice);	
 					soundThread = new System.Threading.Thread(new System.Threading.ThreadStart(playSound));
-					soundThread.Start();
 					break;
 				case "Cancel":
 					soundBuffer = new SecondaryBuffer("instrumentCancel.wav",ApplicationDevice);	
@@ -193,6 +189,8 @@ namespace Bluebird
 			// Every case assigns soundBuffer, so it is non-null here; a button with another name
 			// would reach this line with the null left by killSound.
 			soundBuffer.Play(0,BufferPlayFlags.Default);				
+			if(soundThread!=null && soundThread.ThreadState==System.Threading.ThreadState.Unstarted)
+				soundThread.Start();
 		}
 		/// <summary>
 		/// Runs on soundThread: waits for the shared clip sound started in Button_Enter, then plays
@@ -248,19 +246,19 @@ namespace Bluebird
 			this.Close();				
 		}
 		/// <summary>
-		/// Called on every focus change and from Dispose; disposing the buffer before aborting the
-		/// thread can make the polling loop in playSound throw, which its catch absorbs.
+		/// Called on every focus change and from Dispose; the thread is aborted before the buffer
+		/// is disposed, so the polling loop in playSound never reads a disposed buffer.
 		/// </summary>
 		private void killSound(){
 		//clean up sound	
-			if(soundBuffer!=null){
-				soundBuffer.Dispose();
-				soundBuffer=null;
-			}	
 			if(soundThread!=null){
 				soundThread.Abort();
 				if(soundThread.ThreadState==System.Threading.ThreadState.AbortRequested)
 					soundThread.Abort();
+			}	
+			if(soundBuffer!=null){
+				soundBuffer.Dispose();
+				soundBuffer=null;
 			}	
 		}																			
 	}
