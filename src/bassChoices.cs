@@ -310,8 +310,8 @@ namespace Bluebird
         /// <summary>
         /// Runs on its own thread. It first busy-waits while the style intro buffer plays, then
         /// loads curWav into soundBuffer and busy-waits again until that loop finishes. Any
-        /// exception while polling the intro is swallowed, so a buffer disposed by killSound
-        /// mid-wait still falls through to the loop playback.
+        /// exception while polling the intro is swallowed; killSound aborts this thread before it
+        /// disposes the buffer, so the poll never meets a disposed one.
         /// </summary>
         private void playSound()
         {

@@ -360,8 +360,8 @@ namespace Bluebird
 			{
 				try
 				{
-					// Busy waits on the name buffer; killSound can dispose it mid-loop, which the
-					// empty catch absorbs.
+					// Busy waits on the name buffer; killSound aborts this thread before it
+					// disposes the buffer.
 					while (soundBuffer.Status.Playing)
 					{
 					}

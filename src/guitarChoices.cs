@@ -170,8 +170,8 @@ namespace Bluebird
 			BufferStatus status;
 			
 			if(soundBuffer != null) {
-				// The announcement buffer can be disposed by killSound while this loop polls it;
-				// the exception that raises is swallowed so the preview still starts.
+				// killSound aborts this thread before it disposes the announcement buffer, so
+				// this loop never polls a disposed one; any exception is still swallowed.
 				try {
 					do {
 						status = soundBuffer.Status;

@@ -199,8 +199,8 @@ namespace Bluebird
 		private void playSound()
 		{
 			if(soundBuffer!=null){
-				// The buffer can be disposed by killSound while this loop polls it, so errors from
-				// Status end the wait instead of the thread.
+				// killSound aborts this thread before it disposes the buffer; any other error
+				// from Status ends the wait instead of the thread.
 				try{
 					do{}
 					while(soundBuffer.Status.Playing == true);

@@ -51,7 +51,7 @@ namespace Microsoft.DirectX.DirectSound
 
 		/// <summary>
 		/// Opens the named file, relative to the working directory; a missing file or one that is
-		/// not a PCM RIFF/WAVE file throws.
+		/// not a RIFF/WAVE file throws.
 		/// </summary>
 		public SecondaryBuffer(string fileName, Device device)
 		{
