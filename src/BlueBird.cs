@@ -156,8 +156,10 @@ namespace Bluebird
 					deleteClip();
 					break;
 				// Escape silences both the current control prompt and any instructions that are
-				// playing.
+				// playing. A measure announcement is stopped before its buffer is disposed.
 				case Keys.Escape:
+					if (measureThread != null)
+						measureThread.Abort();
 					clearBuffer();
 					clearInstructions();
 					break;
@@ -545,6 +547,7 @@ namespace Bluebird
 				disposeBuffers();
 				this.PlayStop.Text = "Play";
 				isPlaying = false;
+				deleteBlanks();
 			}
 		}
 
@@ -567,7 +570,6 @@ namespace Bluebird
 				disposeBuffers();
 				isPlaying= false;
 				this.PlayStop.Text = "Play";
-				// Unlike the button handler, the S key also removes temporary blank clips on stop.
 				deleteBlanks();
 			}
 		}
@@ -773,8 +775,10 @@ namespace Bluebird
 
 		private void Button_Enter(object sender, System.EventArgs e)
 		{
-			// The previous prompt is disposed first, so moving focus quickly cuts off the old
-			// announcement.
+			// A measure announcement is stopped and the previous prompt disposed first, so moving
+			// focus quickly cuts off the old announcement.
+			if (measureThread != null)
+				measureThread.Abort();
 			clearBuffer();
 			string tag = ((Button) sender).Name;
 			switch (tag)
@@ -966,13 +970,14 @@ namespace Bluebird
 
 		private void shortCuts()
 		{
-			// Replaces the instructions buffer without stopping the earlier one.
+			clearInstructions();
 			instructions = new SecondaryBuffer("shortcutInstructions.wav", ApplicationDevice);
 			instructions.Play(0, BufferPlayFlags.Default);
 		}
 
 		private void readInstructions()
 		{
+			clearInstructions();
 			instructions = new SecondaryBuffer("Instructions.wav", ApplicationDevice);
 			instructions.Play(0, BufferPlayFlags.Default);
 		}

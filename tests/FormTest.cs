@@ -76,7 +76,8 @@ namespace Bluebird.Tests
 			foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
 				f.Dispose();
 			form.Dispose();
-			// Nothing stops a measure announcement, so it is waited out before the console goes back.
+			// Disposing the form does not stop a measure announcement, so it is waited out before the
+			// console goes back.
 			if (ProgramThread("measureThread") != null)
 				Join("measureThread");
 			Console.SetOut(console);

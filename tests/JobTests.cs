@@ -110,6 +110,24 @@ namespace Bluebird.Tests
 				sound.Played());
 		}
 
+		[Fact]
+		public void EscapeAndFocusCutOffTheMeasureNumber()
+		{
+			// Each cut comes while "measure" is spoken; no number word may follow it.
+			for (int i = 0; i < 20; i++)
+			{
+				sound.Clear();
+				Key(Keys.Right);
+				WaitFor(() => sound.Played().Count == 1);
+				if (i % 2 == 0)
+					Key(Keys.Escape);
+				else
+					Button(i % 4 == 1 ? "Bass" : "Drum").Select();
+				Join("measureThread");
+				Assert.DoesNotContain(sound.Played(), w => w.StartsWith("number"));
+			}
+		}
+
 		[Theory]
 		[InlineData(0, "numberZero")]
 		[InlineData(13, "numberThirteen")]
@@ -195,13 +213,18 @@ namespace Bluebird.Tests
 			Assert.Equal(2, form.curMeasure);
 		}
 
-		[Fact]
-		public void SStopsPlaybackAndRemovesTheBlanks()
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void StoppingPlaybackRemovesTheBlanks(bool key)
 		{
 			Song(null, "guitarFunk1");
 			Key(Keys.S);
 			WaitFor(() => sound.Played().Contains("displayBlank.wav"));
-			Key(Keys.S);
+			if (key)
+				Key(Keys.S);
+			else
+				Button("PlayStop").PerformClick();
 			Join("playThread");
 			Assert.Equal(new[] { "displayBlank.wav" }, sound.Played());
 			Assert.Equal("Play", Button("PlayStop").Text);
@@ -273,13 +296,16 @@ namespace Bluebird.Tests
 		[Fact]
 		public void InstructionsPlayAndEscapeSilencesThem()
 		{
+			Func<SecondaryBuffer> instructions = () => (SecondaryBuffer)typeof(BlueBird).GetField("instructions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
 			Key(Keys.I);
+			SecondaryBuffer first = instructions();
 			Key(Keys.H);
 			Assert.Equal(new[] { "Instructions.wav", "shortcutInstructions.wav" }, sound.Played());
-			SecondaryBuffer instructions = (SecondaryBuffer)typeof(BlueBird).GetField("instructions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-			Assert.True(instructions.Status.Playing);
+			Assert.Throws<ObjectDisposedException>(() => first.Status);
+			SecondaryBuffer second = instructions();
+			Assert.True(second.Status.Playing);
 			Key(Keys.Escape);
-			Assert.Throws<ObjectDisposedException>(() => instructions.Status);
+			Assert.Throws<ObjectDisposedException>(() => second.Status);
 		}
 
 		[Theory]
