@@ -78,7 +78,7 @@ namespace Bluebird.Tests
 			form.Dispose();
 			// Disposing the form does not stop a measure announcement, so it is waited out before the
 			// console goes back.
-			if (ProgramThread("measureThread") != null)
+			if (Field<Thread>("measureThread") != null)
 				Join("measureThread");
 			Console.SetOut(console);
 		}
@@ -135,13 +135,16 @@ namespace Bluebird.Tests
 		/// </summary>
 		protected void Join(string field)
 		{
-			Assert.True(ProgramThread(field).Join(10000));
+			Assert.True(Field<Thread>(field).Join(10000));
 			Application.DoEvents();
 		}
 
-		private Thread ProgramThread(string field)
+		/// <summary>
+		/// Reads one of the main window's private fields.
+		/// </summary>
+		protected T Field<T>(string field)
 		{
-			return (Thread)typeof(BlueBird).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+			return (T)typeof(BlueBird).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
 		}
 	}
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.DirectX.DirectSound;
 using Xunit;
@@ -296,13 +295,12 @@ namespace Bluebird.Tests
 		[Fact]
 		public void InstructionsPlayAndEscapeSilencesThem()
 		{
-			Func<SecondaryBuffer> instructions = () => (SecondaryBuffer)typeof(BlueBird).GetField("instructions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
 			Key(Keys.I);
-			SecondaryBuffer first = instructions();
+			SecondaryBuffer first = Field<SecondaryBuffer>("instructions");
 			Key(Keys.H);
 			Assert.Equal(new[] { "Instructions.wav", "shortcutInstructions.wav" }, sound.Played());
 			Assert.Throws<ObjectDisposedException>(() => first.Status);
-			SecondaryBuffer second = instructions();
+			SecondaryBuffer second = Field<SecondaryBuffer>("instructions");
 			Assert.True(second.Status.Playing);
 			Key(Keys.Escape);
 			Assert.Throws<ObjectDisposedException>(() => second.Status);
