@@ -886,8 +886,10 @@ namespace Bluebird
 
 		private void Play()
 		{
+			// Runs on playThread; the display and the measure list are changed through the
+			// window's own thread.
 			curMeasure = 0;
-			refresh();
+			this.Invoke(new MethodInvoker(this.refresh));
 
 			for (int i = 0; i < measures.Count; i++)
 			{
@@ -910,19 +912,19 @@ namespace Bluebird
 				// new empty measure.
 				if (curMeasure < measures.Count-1)
 				{
-					shiftRight();
+					this.Invoke(new MethodInvoker(this.shiftRight));
 				}
-				refresh();
+				this.Invoke(new MethodInvoker(this.refresh));
 			}
-			this.PlayStop.Text = "Play";
-			deleteBlanks();
+			this.Invoke(new MethodInvoker(delegate { this.PlayStop.Text = "Play"; }));
+			this.Invoke(new MethodInvoker(this.deleteBlanks));
 			isPlaying = false;
 		}
 
 		private void LoopPlay()
 		{
 			curMeasure = 0;
-			refresh();
+			this.Invoke(new MethodInvoker(this.refresh));
 			int curIndex = 0;
 			// Runs until playThread is aborted by Loop_Click, StartOver_Click or Dispose. No exit
 			// condition exists inside the loop.
@@ -941,18 +943,18 @@ namespace Bluebird
 
 				if (curMeasure < measures.Count-1)
 				{
-					shiftRight();
+					this.Invoke(new MethodInvoker(this.shiftRight));
 				}
-				refresh();
+				this.Invoke(new MethodInvoker(this.refresh));
 				curIndex++;
 				// At the end of the list the blanks are removed before the loop wraps to measure
 				// 0. Empty measures then get a fresh blank on the next pass.
 				if (curIndex == measures.Count)
 				{
-					deleteBlanks();
+					this.Invoke(new MethodInvoker(this.deleteBlanks));
 					curIndex = 0;
 					curMeasure = 0;
-					refresh();
+					this.Invoke(new MethodInvoker(this.refresh));
 				}
 			}
 		}

@@ -63,6 +63,8 @@ namespace Bluebird.Tests
 		protected FormTest()
 		{
 			Console.SetOut(sound);
+			// The program's threads may touch its controls only through the window's own thread.
+			Control.CheckForIllegalCrossThreadCalls = true;
 			form = new BlueBird();
 			form.Show();
 			Button("Guitar").Select();
@@ -131,11 +133,13 @@ namespace Bluebird.Tests
 		}
 
 		/// <summary>
-		/// Waits for one of the program's own threads, named by its field, to end.
+		/// Waits for one of the program's own threads, named by its field, to end, while the window
+		/// runs what the thread hands it.
 		/// </summary>
 		protected void Join(string field)
 		{
-			Assert.True(Field<Thread>(field).Join(10000));
+			Thread thread = Field<Thread>(field);
+			WaitFor(() => !thread.IsAlive);
 			Application.DoEvents();
 		}
 
