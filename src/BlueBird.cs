@@ -371,6 +371,7 @@ namespace Bluebird
 			this.Delete.TabIndex = 10;
 			this.Delete.Text = "Delete Single Measure";
 			this.Delete.Click += new System.EventHandler(this.Delete_Click);
+			this.Delete.Enter += new System.EventHandler(this.Button_Enter);
 			// 
 			// StartOver
 			// 
@@ -716,7 +717,7 @@ namespace Bluebird
 				if ((curMeasure == lastIndex && curMeasure > 0) || (curMeasure == measures.Count && curMeasure > 0))
 				{
 					shiftLeft();
-				} else if (curMeasure == 0 && lastIndex == 0)
+				} else if (measures.Count == 0)
 				{
 					insertMeasure();
 				}

@@ -56,6 +56,7 @@ namespace Bluebird
 			for (i=0; i<NUM_MEASURES-1; i++)
 			{
 				graphicsObj.DrawLine(demarcatingPen,location,0,location,this.Height);
+				drawBrush.Dispose();
 				drawBrush = new SolidBrush(Color.FloralWhite);
 				// From measure 2 on the current measure sits in the third or fourth slot, so slots
 				// 2 and up are highlighted together with the current one.
@@ -109,6 +110,7 @@ namespace Bluebird
 			}
 
 			int indexCounter = 0;
+			drawBrush.Dispose();
 			drawBrush = new SolidBrush(Color.Black);
 			Font panelBoldFont = new Font("serif",10);
 
@@ -147,6 +149,9 @@ namespace Bluebird
 			{//don't draw cursor if shouldn't and is instead for future clips
 				drawArrow(graphicsObj,curClip,curMeasure);
 			}
+			drawBrush.Dispose();
+			demarcatingPen.Dispose();
+			panelBoldFont.Dispose();
 		}
 
 		//
@@ -164,6 +169,7 @@ namespace Bluebird
 			// For measure 1 the arrow x is 150 + 206 = 356; the modulo keeps it inside the 824
 			// pixel strip, and the 11 pixel row step matches the clip name rows.
 			graphicsObject.FillRectangle(arrowBrush, (ARROWOFFSET + curLocMeasure * (200+6)) % 824, 7 + curClip *(11),40,5);
+			arrowBrush.Dispose();
 		}
 	}
 }

@@ -332,6 +332,7 @@ namespace Bluebird
             // last clip name in place, so it is not cleared here.
             if (curWav != null)
             {
+                this.soundBuffer.Dispose();
                 this.soundBuffer = new SecondaryBuffer(this.curWav, this.ApplicationDevice);
                 this.soundBuffer.Play(0, BufferPlayFlags.Default);
                 do

@@ -71,6 +71,12 @@ namespace Bluebird
 		{
 			//stop any sound still playing
 			killSound();
+			//release the buffers made in the constructor
+			clip1.Dispose();
+			clip2.Dispose();
+			clip3.Dispose();
+			clip4.Dispose();
+			cancelSound.Dispose();
 			if( disposing )
 			{
 				if(components != null)
@@ -369,11 +375,12 @@ namespace Bluebird
 					//it seems to blow up if you wait for it to finish playing when its going to be destroyed
 				catch {}
 			}
-			// The pattern replaces soundBuffer, so a later killSound disposes the pattern rather
-			// than the name.
+			// The name buffer is disposed and the pattern replaces it, so a later killSound
+			// disposes the pattern.
 			if (curWav != null)
 			{
 				//ready everything to play proper sounds after previous play dissolved
+				soundBuffer.Dispose();
 				soundBuffer=new SecondaryBuffer(curWav,ApplicationDevice);
 				//begin play
 				soundBuffer.Play(0, BufferPlayFlags.Default);

@@ -182,6 +182,7 @@ namespace Bluebird
 			// curWav stays null until a clip button gets focus; after that it keeps the last clip
 			// chosen.
 			if(curWav != null)  {
+				soundBuffer.Dispose();
 				soundBuffer = new SecondaryBuffer(curWav, 
 							  ApplicationDevice);
 				soundBuffer.Play(0, BufferPlayFlags.Default);

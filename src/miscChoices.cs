@@ -210,6 +210,7 @@ namespace Bluebird
 			}
 			// Cancel sets no curWav, but a value left by an earlier clip button stays set.
 			if(curWav!=null){
+				soundBuffer.Dispose();
 				soundBuffer = new SecondaryBuffer(curWav,ApplicationDevice);	
 				soundBuffer.Play(0,BufferPlayFlags.Default);				
 				do{}
