@@ -569,7 +569,6 @@ namespace Bluebird
 				playThread.Abort();
 				isPlaying= false;
 				disposeBuffers();
-				isPlaying= false;
 				this.PlayStop.Text = "Play";
 				deleteBlanks();
 			}
@@ -1122,7 +1121,7 @@ namespace Bluebird
 				// num 10 to 19 that is num itself. Example: num 13 stops at i=13.
 				for (int i=10; i < (below20Buffers.Length + 10); i++ )
 				{
-					if ((i) % num == 0)
+					if (i % num == 0)
 					{
 						below20Buffers[i].Play(0, BufferPlayFlags.Default);
 						do 
